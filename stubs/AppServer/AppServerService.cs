@@ -114,7 +114,7 @@ namespace AppServer
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
             Sesion();
-            object clave = ((object[])Consultar("PRAGMA table_info(" + ProviderName + ")")[0])[1];
+            object clave = ((object[])AS_GetParams(ProviderName, ref OwnerData))[0];
             return Consultar("SELECT * FROM " + ProviderName + " WHERE " + clave + " = @p1", ((object[])Row)[0]).FirstOrDefault();
         }
 

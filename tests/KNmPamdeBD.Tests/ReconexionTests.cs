@@ -17,12 +17,12 @@ namespace KNmPamdeBD.Tests
             object parametros = DBNull.Value, owner = null;
 
             servidor.Detener();
-            servidor.Iniciar(Servidor.Usuario + "=" + Servidor.Clave);
+            servidor.Iniciar();
             Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => kactus.BuscarFechaServidor()).Message);
             Assert.Equal(new object[] { new object[] { 1L } }, kactus.AS_GetRecords("", -1, out _, 0, "SELECT 1", ref parametros, ref owner));
 
             servidor.Detener();
-            servidor.Iniciar(Servidor.Usuario + "=" + Servidor.Clave);
+            servidor.Iniciar();
             Assert.Equal(0, kactus.EjecutarSQL(new object[] { "SELECT 1" }, out object filas, out _));
             Assert.Equal(new object[] { new object[] { 1L } }, filas);
 

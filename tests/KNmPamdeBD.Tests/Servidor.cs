@@ -23,10 +23,10 @@ namespace KNmPamdeBD.Tests
             libre.Start();
             Puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
             libre.Stop();
-            Iniciar(Usuario + "=" + Clave);
+            Iniciar();
         }
 
-        public void Iniciar(string usuarios)
+        public void Iniciar(string usuarios = Usuario + "=" + Clave)
         {
             string carpeta = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(carpeta, "KNmPamdeBD.slnx"))) carpeta = Path.GetDirectoryName(carpeta);
