@@ -328,8 +328,16 @@ namespace KNmPamdeBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel and its server session. The previous channel is not
-            // closed here.
+            // Each call replaces the channel and its server session, so the previous channel is
+            // closed first. After a lost connection it may not be faulted yet, and Close throws.
+            try
+            {
+                Dispose();
+            }
+            catch (Exception)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = (IAppServerService)new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
 
@@ -337,9 +345,9 @@ namespace KNmPamdeBD
         { }
 
         /// <summary>
-        /// Communication errors and timeouts return 0 with the message in p_txtError instead of
-        /// throwing. InicializaServer treats only a return of 1 as failure, so a lost connection
-        /// during a relogin does not raise an error.
+        /// Communication errors and timeouts return 1, a failed login, with the message in
+        /// p_txtError instead of throwing, so InicializaServer raises a lost connection during a
+        /// relogin as a COMException.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -368,13 +376,13 @@ namespace KNmPamdeBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
