@@ -338,7 +338,7 @@ namespace KNmPamdeBD
             {
                 ((IClientChannel)com).Abort();
             }
-            com = (IAppServerService)new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -357,13 +357,11 @@ namespace KNmPamdeBD
                 // same login.
                 g_data_in = p_data_in;
 
-                // p_data_in must be an object[]. Any other type raises InvalidCastException, which
-                // the final catch turns into a COMException.
-                object[] a = (object[])p_data_in;
-
                 object[] myReturn;
 
-                int Ret = com.ProgramLogin(a, out myReturn, out p_txtError);
+                // p_data_in must be an object[]. Any other type raises InvalidCastException, which
+                // the final catch turns into a COMException.
+                int Ret = com.ProgramLogin((object[])p_data_in, out myReturn, out p_txtError);
 
                 p_data_out = myReturn;
                 return Ret;
@@ -445,8 +443,7 @@ namespace KNmPamdeBD
         {
             try
             {
-                DateTime hr12 = com.BuscarFechaServidor();
-                return hr12;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -494,11 +491,9 @@ namespace KNmPamdeBD
         {
             try
             {
-                object[] a = (object[])pArrPrograma;
-
                 object[] myReturn;
 
-                com.BuscarPathProgramaArreglo(a, pStParams, pStTipUsua, pStCodUsua, out myReturn);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out myReturn);
 
                 pDataOUT = myReturn;
             }
@@ -524,11 +519,7 @@ namespace KNmPamdeBD
         {
             try
             {
-                object[] a = (object[])pDataIN;
-
-                int Ret = com.GenerarRMT(a);
-
-                return Ret;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -552,9 +543,7 @@ namespace KNmPamdeBD
         {
             try
             {
-                object[] a = (object[])pDataIN;
-
-                com.AsignaEmpresa(a);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -582,11 +571,9 @@ namespace KNmPamdeBD
         {
             try
             {
-                object[] a = (object[])pDataIN;
-
                 object[] myReturn;
 
-                int Ret = com.EjecutarSQL(a, out myReturn, out pStError);
+                int Ret = com.EjecutarSQL((object[])pDataIN, out myReturn, out pStError);
 
                 pDataOUT = myReturn;
 
@@ -599,11 +586,9 @@ namespace KNmPamdeBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] a = (object[])pDataIN;
-
                 object[] myReturn;
 
-                int Ret = com.EjecutarSQL(a, out myReturn, out pStError);
+                int Ret = com.EjecutarSQL((object[])pDataIN, out myReturn, out pStError);
 
                 pDataOUT = myReturn;
 
@@ -612,11 +597,9 @@ namespace KNmPamdeBD
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] a = (object[])pDataIN;
-
                 object[] myReturn;
 
-                int Ret = com.EjecutarSQL(a, out myReturn, out pStError);
+                int Ret = com.EjecutarSQL((object[])pDataIN, out myReturn, out pStError);
 
                 pDataOUT = myReturn;
 
