@@ -396,22 +396,22 @@ namespace KNmPamdeBD
         /// </summary>
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] myDatatry;
+            object[] myData;
 
             if (pDataIN is DBNull)
             {
-                myDatatry = new Object[1] { "" };
+                myData = new Object[1] { "" };
             }
             else
             {
-                myDatatry = ((Object[])(pDataIN));
+                myData = ((Object[])(pDataIN));
             }
 
             try
             {
                 object[] myReturn;
 
-                int Ret = com.Generic(myDatatry, out myReturn);
+                int Ret = com.Generic(myData, out myReturn);
 
                 pDataOUT = myReturn;
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace KNmPamdeBD.Tests
 {
-    /// <summary>Each job of KNmPamde against one stand-in server; each test writes its own tables.</summary>
+    /// <summary>Each call of KNmPamde against one stand-in server; each test writes its own tables.</summary>
     public class KNmPamdeTests : IClassFixture<Servidor>
     {
         readonly Servidor servidor;
